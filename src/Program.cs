@@ -179,9 +179,12 @@ namespace build_logger
 
                 // FinalReleaseComObject drops every runtime reference count on each wrapper, which
                 // Excel needs before its process can exit.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkSheet);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkBook);
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(xlApp))
+                {
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkSheet);
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlWorkBook);
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(xlApp);
+                }
 
                 // Collecting and then waiting for finalizers clears wrappers that were never held
                 // in variables, such as xlWorkSheet.Cells and xlWorkBook.Sheets.

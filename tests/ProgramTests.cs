@@ -39,9 +39,12 @@ namespace build_logger.Tests
         [Fact]
         public void SavesOneRowPerWarningErrorAndNoteOnTheAddedSheet()
         {
-            Run("<pre>\nsrc\\main.c(12): warning: unused variable 'x'\nLinking...\n"
+            string printed = Run("<pre>\nsrc\\main.c(12): warning: unused variable 'x'\nLinking...\n"
                 + "src\\util.c(40): error: expected ';'\nsrc\\util.h(7): note: declared here\n</pre>\n",
                 out string work, "demo");
+
+            Assert.Equal("Starting build log analysis..." + Environment.NewLine
+                + "Build log analysis complete..." + Environment.NewLine, printed);
 
             string saved = Assert.Single(Directory.GetFiles(work, "*.xlsx"));
             Assert.Matches(@"build_info_\d\d_\d\d_\d{4}_\d\d_\d\d_\d\d\.xlsx$", saved);
