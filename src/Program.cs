@@ -15,12 +15,12 @@ namespace build_logger
             Microsoft.Office.Interop.Excel.Worksheet xlWorkSheet = null;
             StreamReader objReader_htm = null;
             string line = "";
-            Regex rx_exp_warning = new Regex(@": [warning]*:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            Regex rx_exp_error = new Regex(@": [error]*:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            Regex rx_exp_note = new Regex(@": [note]*:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            Regex rx_exp_warning = new Regex(@": warning:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            Regex rx_exp_error = new Regex(@": error:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            Regex rx_exp_note = new Regex(@": note:", RegexOptions.Compiled | RegexOptions.IgnoreCase);
             Regex rx_line = new Regex(@"\([0-9]*\)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
             Regex rx_file = new Regex(@".+.(?=\([0-9])", RegexOptions.Compiled | RegexOptions.IgnoreCase);
-            Regex rx_info = new Regex(@"\:.*", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            Regex rx_info = new Regex(@"\: .*", RegexOptions.Compiled | RegexOptions.IgnoreCase);
             int i = 1;
             string line_exp = "";
             string info = "";
@@ -66,10 +66,10 @@ namespace build_logger
                     if (rx_match_warning.Count > 0)
                     {
                         MatchCollection rx_line_m = rx_line.Matches(line);
-                        // Only the text before the first colon is searched for the file. The
-                        // lookahead in rx_file stops just before "(digit", so "src\a.c(12):
-                        // warning: x" gives "src\a.c".
-                        MatchCollection rx_file_m = rx_file.Matches(line.Split(':')[0]);
+                        // Only the text before the first ": " is searched for the file, so a drive
+                        // letter's colon is kept. The lookahead in rx_file stops just before
+                        // "(digit", so "src\a.c(12): warning: x" gives "src\a.c".
+                        MatchCollection rx_file_m = rx_file.Matches(line.Split(new[] { ": " }, StringSplitOptions.None)[0]);
                         MatchCollection rx_info_m = rx_info.Matches(line);
 
                         // Each foreach keeps only the last match. If a loop finds nothing, the
@@ -86,10 +86,10 @@ namespace build_logger
                         }
                         foreach (Match match_info in rx_info_m)
                         {
-                            // rx_info takes everything from the first colon to the end. For
-                            // "a.c(12): warning: x" that is "(12): warning: x"... rather, ":
-                            // warning: x", and removing the tag leaves " x".
-                            info = match_info.Value.ToString().Replace(": warning:", "");
+                            // rx_info takes everything from the first ": " to the end. For
+                            // "a.c(12): warning: x" that is ": warning: x", and removing the tag,
+                            // in any case, leaves " x".
+                            info = rx_exp_warning.Replace(match_info.Value.ToString(), "");
                         }
 
                         // Row i holds entry number i - 1 because of the header row.
@@ -108,7 +108,7 @@ namespace build_logger
                     if (rx_match_error.Count > 0)
                     {
                         MatchCollection rx_line_m = rx_line.Matches(line);
-                        MatchCollection rx_file_m = rx_file.Matches(line.Split(':')[0]);
+                        MatchCollection rx_file_m = rx_file.Matches(line.Split(new[] { ": " }, StringSplitOptions.None)[0]);
                         MatchCollection rx_info_m = rx_info.Matches(line);
 
                         foreach (Match match_line in rx_line_m)
@@ -121,7 +121,7 @@ namespace build_logger
                         }
                         foreach (Match match_info in rx_info_m)
                         {
-                            info = match_info.Value.ToString().Replace(": error:", "");
+                            info = rx_exp_error.Replace(match_info.Value.ToString(), "");
                         }
 
                         xlWorkSheet.Cells[i, 1] = (i - 1).ToString();
@@ -137,7 +137,7 @@ namespace build_logger
                     if (rx_match_note.Count > 0)
                     {
                         MatchCollection rx_line_m = rx_line.Matches(line);
-                        MatchCollection rx_file_m = rx_file.Matches(line.Split(':')[0]);
+                        MatchCollection rx_file_m = rx_file.Matches(line.Split(new[] { ": " }, StringSplitOptions.None)[0]);
                         MatchCollection rx_info_m = rx_info.Matches(line);
 
                         foreach (Match match_line in rx_line_m)
@@ -150,7 +150,7 @@ namespace build_logger
                         }
                         foreach (Match match_info in rx_info_m)
                         {
-                            info = match_info.Value.ToString().Replace(": note:", "");
+                            info = rx_exp_note.Replace(match_info.Value.ToString(), "");
                         }
 
                         xlWorkSheet.Cells[i, 1] = (i - 1).ToString();
@@ -163,6 +163,7 @@ namespace build_logger
                         i++;
                     }
                 }
+                objReader_htm.Close();
 
                 //Generate dynamic file name using timestamps
                 DateTime dt = DateTime.Now;

@@ -39,8 +39,8 @@ namespace build_logger.Tests
         [Fact]
         public void SavesOneRowPerWarningErrorAndNoteOnTheAddedSheet()
         {
-            string printed = Run("<pre>\nsrc\\main.c(12): warning: unused variable 'x'\nLinking...\n"
-                + "src\\util.c(40): error: expected ';'\nsrc\\util.h(7): note: declared here\n</pre>\n",
+            string printed = Run("<pre>\nsrc\\main.c(12): warning: unused variable 'x'\nLinking...\nOutput: in: bin\n"
+                + "C:\\src\\util.c(40): error: expected ';'\nsrc\\util.h(7): note: declared here\n</pre>\n",
                 out string work, "demo");
 
             Assert.Equal("Starting build log analysis..." + Environment.NewLine
@@ -56,7 +56,7 @@ namespace build_logger.Tests
                 {
                     new[] { "Sr. No", "File", "Line", "Type", "Information", "Status", "Remark" },
                     new[] { "1", "src\\main.c", "12", "Warning", " unused variable 'x'", "Unresolved", "N/A" },
-                    new[] { "2", "src\\util.c", "40", "Error", " expected ';'", "Unresolved", "N/A" },
+                    new[] { "2", "C:\\src\\util.c", "40", "Error", " expected ';'", "Unresolved", "N/A" },
                     new[] { "3", "src\\util.h", "7", "Note", " declared here", "Unresolved", "N/A" },
                 };
                 for (int row = 0; row < rows.Length; row++)
