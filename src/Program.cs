@@ -55,7 +55,7 @@ namespace build_logger
                 xlWorkSheet.Cells.Style.HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
                 // SaveAs below builds its path from this value, so the output lands in the working
                 // folder, not in Excel's own default.
-                xlApp.DefaultFilePath = @Environment.CurrentDirectory; //Default save directory
+                xlApp.DefaultFilePath = Environment.CurrentDirectory; //Default save directory
 
                 while ((line = objReader_htm.ReadLine()) != null)
                 {
@@ -89,7 +89,7 @@ namespace build_logger
                             // rx_info takes everything from the first ": " to the end. For
                             // "a.c(12): warning: x" that is ": warning: x", and removing the tag,
                             // in any case, leaves " x".
-                            info = rx_exp_warning.Replace(match_info.Value.ToString(), "");
+                            info = rx_exp_warning.Replace(match_info.Value, "");
                         }
 
                         // Row i holds entry number i - 1 because of the header row.
@@ -121,7 +121,7 @@ namespace build_logger
                         }
                         foreach (Match match_info in rx_info_m)
                         {
-                            info = rx_exp_error.Replace(match_info.Value.ToString(), "");
+                            info = rx_exp_error.Replace(match_info.Value, "");
                         }
 
                         xlWorkSheet.Cells[i, 1] = (i - 1).ToString();
@@ -146,11 +146,11 @@ namespace build_logger
                         }
                         foreach (Match match_file in rx_file_m)
                         {
-                            file = match_file.Value.ToString();
+                            file = match_file.Value;
                         }
                         foreach (Match match_info in rx_info_m)
                         {
-                            info = rx_exp_note.Replace(match_info.Value.ToString(), "");
+                            info = rx_exp_note.Replace(match_info.Value, "");
                         }
 
                         xlWorkSheet.Cells[i, 1] = (i - 1).ToString();
